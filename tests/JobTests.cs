@@ -201,6 +201,7 @@ public class JobTests
 		MoveCamera tour = s.tourCamera.GetComponent<MoveCamera>();
 		s.Line("");
 		Near(new Vector3(-20, 10, -20), s.tourCamera.position);
+		Assert.Same(tour.Skin, GUI.skin);
 		Near((tour.camaraTarget[0].position - s.tourCamera.position).normalized, s.tourCamera.rotation * new Vector3(0, 0, 1));
 		s.Line("c");
 		Near(new Vector3(-18, 10, -15), s.tourCamera.position);
