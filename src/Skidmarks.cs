@@ -11,6 +11,7 @@ public class Skidmarks : MonoBehaviour
 	public float markWidth = 0.275f;
 	private markSection[] skidmarks;
 	private int numMarks = 0;
+	private bool updated = false;
 
 	public void Start ()
 	{
@@ -40,8 +41,16 @@ public class Skidmarks : MonoBehaviour
 			}
 		}
 		numMarks++;
-		UpdateSkidmarksMesh();
+		updated = true;
 		return index;
+	}
+
+	// Marks are added in FixedUpdate; the mesh is rebuilt once a frame, after them.
+	public void Update ()
+	{
+		if (!updated) return;
+		updated = false;
+		UpdateSkidmarksMesh();
 	}
 
 	public void UpdateSkidmarksMesh ()
@@ -51,6 +60,7 @@ public class Skidmarks : MonoBehaviour
 		Vector3[] vertices = new Vector3[quads * 4];
 		Color[] colors = new Color[quads * 4];
 		int[] triangles = new int[quads * 6];
+		int[] quad = { 0, 2, 1, 2, 3, 1 };
 		int q = 0;
 		foreach (markSection curr in skidmarks) {
 			if (curr.lastIndex == -1) continue;
@@ -61,7 +71,6 @@ public class Skidmarks : MonoBehaviour
 			vertices[q * 4 + 3] = curr.posr;
 			colors[q * 4] = colors[q * 4 + 1] = new Color(0, 0, 0, last.intensity);
 			colors[q * 4 + 2] = colors[q * 4 + 3] = new Color(0, 0, 0, curr.intensity);
-			int[] quad = { 0, 2, 1, 2, 3, 1 };
 			for (int i = 0; i < 6; i++) triangles[q * 6 + i] = q * 4 + quad[i];
 			q++;
 		}
