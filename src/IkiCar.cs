@@ -197,6 +197,7 @@ public class IkiCar : MonoBehaviour
         {
 	        onGround = false;
 	        wheelsGrounded = 0;
+	        audioFx[0].GetComponent<AudioSource>().volume = 0;
 	        wheelRPM = wheels[0].coll.rpm * Mathf.Abs(wheels[0].powered + transmision) + wheels[1].coll.rpm * Mathf.Abs(wheels[1].powered + transmision) + wheels[2].coll.rpm * Mathf.Abs(wheels[2].powered + transmision) + wheels[3].coll.rpm * Mathf.Abs(wheels[3].powered + transmision);
 
 	        foreach (WheelData ua in wheels) 
@@ -310,6 +311,8 @@ public class IkiCar : MonoBehaviour
 	                        audioFx[0].GetComponent<AudioSource>().pitch = Mathf.Abs(slip / 10) + 0.8f + Mathf.Abs(fSlip) / 40;
 	                        audioFx[0].GetComponent<AudioSource>().volume = (Mathf.Abs(slip) * 2 + Mathf.Abs(fSlip)) / 20;
 	                    }
+	                    else
+	                        ua.lastSkidMark = -1;
 	                }
 	                else
 	                {
@@ -335,6 +338,8 @@ public class IkiCar : MonoBehaviour
 	                        audioFx[0].GetComponent<AudioSource>().volume = (Mathf.Abs(slip) * 2 + Mathf.Abs(fSlip)) / 20;
 
 	                    }
+	                    else
+	                        ua.lastSkidMark = -1;
 	                }
 
 

@@ -105,6 +105,8 @@ public class JobTests
 		Assert.Equal(0f, s.dust.transform.position.y, 3);
 		Assert.Equal(1.15f, SkidSound.pitch, 3);
 		Assert.Equal(0.4f, SkidSound.volume, 3);
+		s.Line("side=0 forward=0");
+		Assert.Equal(0f, SkidSound.volume);
 		s.Line("rpm=300 side=3 Turbo=1");
 		Assert.Equal(0.33f, s.dust.transform.position.y, 3);
 		s.Line("ground=0");
@@ -157,7 +159,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void SkidMarksContinueUntilTheWheelLeavesTheGround()
+	public void SkidMarksContinueWhileTheWheelSlipsOnTheGround()
 	{
 		s.Line("speed=10 rpm=300 side=3");
 		Assert.Empty(s.skidMesh.triangles);
@@ -168,6 +170,9 @@ public class JobTests
 		s.Line("ground=0");
 		s.Line("ground=1 side=3");
 		Assert.Equal(8 * 6, s.skidMesh.triangles.Length);
+		s.Line("side=3");
+		Assert.Equal(12 * 6, s.skidMesh.triangles.Length);
+		s.Line("side=0");
 		s.Line("side=3");
 		Assert.Equal(12 * 6, s.skidMesh.triangles.Length);
 	}
