@@ -46,7 +46,7 @@ public class IkiCar : MonoBehaviour
 	    public int engineRPM = 0;
 	    float[] gearRatios = new float[]{3.8f, 2.90f, 2.1f, 1.8f};
 	    public int gear = 0;
-	    bool changing = true;
+	    bool gearEngaged = true;
 	    float changeGearTime = 0.0f;
 	    float gearShiftDelay = 0.5f;
 	    float currentSpeed = 0.0f;
@@ -389,7 +389,7 @@ public class IkiCar : MonoBehaviour
 	            else
 	                steer = (Input.GetAxis("Horizontal"));
 	            steer = Mathf.Clamp(steer, -1f, 1f);
-	            if ((!(changing) || Input.GetAxis("Vertical") == 0))
+	            if (!gearEngaged || Input.GetAxis("Vertical") == 0)
 	                motorCar = 0f;
 	            else
 	                motorCar = Mathf.Clamp(Input.GetAxis("Vertical"), -1f, 1f);
@@ -397,7 +397,7 @@ public class IkiCar : MonoBehaviour
 	        else
 	        {
 	            steer = inputSteer;
-	            if ((!(changing)))
+	            if (!gearEngaged)
 	            {
 	                if (motorCar > 0)
 	                    motorCar -= Time.deltaTime;
@@ -413,8 +413,6 @@ public class IkiCar : MonoBehaviour
 
 	    public void AutomaticTransmission()
 	    {
-	        bool shift = true;
-
 	        currentSpeed = this.GetComponent<Rigidbody>().velocity.magnitude * 3.6f + this.GetComponent<Rigidbody>().angularVelocity.magnitude * 10;
 	        bool shouldShift = false;
 
@@ -430,19 +428,19 @@ public class IkiCar : MonoBehaviour
 	                if ((currentSpeed > (maxSpeed) / gearRatios[(int)gear]) && Turbo == 0 && motorCar > 0f)
 	                {
 	                    shouldShift = true;
-	                    if (((changing == shift) && (shouldShift)))
+	                    if (gearEngaged && shouldShift)
 	                    {
 	                        changeGearTime = Time.time + gearShiftDelay;
-	                        changing = false;
+	                        gearEngaged = false;
 	                    }
 	                }
 	            }
 	            //Time to shift?
-	            if ((!(changing) && Time.time > changeGearTime))
+	            if (!gearEngaged && Time.time > changeGearTime)
 	            {
 	                gear = gear + 1;
 	                shouldShift = false;
-	                changing = true;
+	                gearEngaged = true;
 	            }
 	            //Shift down?
 	            if ((engineRPM < shiftDownRPM) && !shouldShift && gear > 0)
