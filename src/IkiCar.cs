@@ -59,7 +59,7 @@ public class IkiCar : MonoBehaviour
 	    float slip = 0f;
 	    float fSlip = 0f;
 
-	    object skidmarks = null;
+	    Skidmarks skidmarks = null;
 
 	    #pragma warning disable 414
 	    float volumenFX0 = 0f;
@@ -111,7 +111,7 @@ public class IkiCar : MonoBehaviour
 	            transmision = 0f;
 	            cogZ = 0.3f;
 	        }
-	        skidmarks = FindObjectOfType(typeof(Skidmarks));
+	        skidmarks = (Skidmarks)FindObjectOfType(typeof(Skidmarks));
 
 	        //Move center of mass
 	        this.GetComponent<Rigidbody>().centerOfMass = new Vector3(0, cogY, cogZ);
@@ -306,7 +306,7 @@ public class IkiCar : MonoBehaviour
 	                        groundDustEffect.GetComponent<ParticleEmitter>().maxEmission = Mathf.Abs(e);
 	                        groundDustEffect.GetComponent<ParticleEmitter>().Emit();
 
-	                        ua.lastSkidMark = ((int)skidmarks.GetType().InvokeMember("AddSkidMark", System.Reflection.BindingFlags.InvokeMethod, null, skidmarks, new object[] { wheelHit.point, wheelHit.normal, Mathf.Abs(slip) / 20 + Mathf.Abs(fSlip) / 10f, ua.lastSkidMark }, null, null, null));
+	                        ua.lastSkidMark = skidmarks.AddSkidMark(wheelHit.point, wheelHit.normal, Mathf.Abs(slip) / 20 + Mathf.Abs(fSlip) / 10f, ua.lastSkidMark);
 
 	                        audioFx[0].GetComponent<AudioSource>().pitch = Mathf.Abs(slip / 10) + 0.8f + Mathf.Abs(fSlip) / 40;
 	                        audioFx[0].GetComponent<AudioSource>().volume = (Mathf.Abs(slip) * 2 + Mathf.Abs(fSlip)) / 20;
@@ -332,7 +332,7 @@ public class IkiCar : MonoBehaviour
 	                        groundDustEffect.GetComponent<ParticleEmitter>().maxEmission = Mathf.Abs(e);
 	                        groundDustEffect.GetComponent<ParticleEmitter>().Emit();
 
-	                        ua.lastSkidMark = ((int)skidmarks.GetType().InvokeMember("AddSkidMark", System.Reflection.BindingFlags.InvokeMethod, null, skidmarks, new object[] { wheelHit.point, wheelHit.normal, Mathf.Abs(slip) / 20 + Mathf.Abs(fSlip) / 10f, ua.lastSkidMark }, null, null, null));
+	                        ua.lastSkidMark = skidmarks.AddSkidMark(wheelHit.point, wheelHit.normal, Mathf.Abs(slip) / 20 + Mathf.Abs(fSlip) / 10f, ua.lastSkidMark);
 
 	                        audioFx[0].GetComponent<AudioSource>().pitch = Mathf.Abs(slip / 10) + 0.8f + Mathf.Abs(fSlip) / 40;
 	                        audioFx[0].GetComponent<AudioSource>().volume = (Mathf.Abs(slip) * 2 + Mathf.Abs(fSlip)) / 20;
