@@ -455,13 +455,11 @@ public class IkiCar : MonoBehaviour
 
 	    public void GetWaypoints()
 	    {
-	        UnityScript.Lang.Array npcs = new UnityScript.Lang.Array();
-	        npcs = (UnityScript.Lang.Array) waypointContainer.GetComponentsInChildren(typeof(Transform));
 	        waypoints = new UnityScript.Lang.Array();
-	        foreach (Transform markingsTransform in npcs)
+	        foreach (Transform waypoint in waypointContainer.GetComponentsInChildren(typeof(Transform)))
 	        {
-	            if ((markingsTransform != waypointContainer.transform))
-	                waypoints[waypoints.length] = markingsTransform;
+	            if (waypoint != waypointContainer.transform)
+	                waypoints[waypoints.length] = waypoint;
 	        }
 	    }
 

@@ -89,7 +89,5 @@ namespace UnityScript.Lang
 		}
 
 		public System.Collections.IEnumerator GetEnumerator() => items.GetEnumerator();
-
-		public static explicit operator Array(UnityEngine.Component[] components) => new Array { items = new System.Collections.Generic.List<object>(components) };
 	}
 }
