@@ -207,20 +207,20 @@ public class IkiCar : MonoBehaviour
 
 	            JointSpring spring = ua.coll.suspensionSpring;
 	            spring.damper = 1000 / (bounciness * 100f);
-	            spring.spring = 4000 / bounciness;
+	            spring.spring = springs / bounciness;
 	            ua.coll.suspensionSpring = spring;
 
 	            //Apply correct rotation to every collider
 	            ua.rotation = ua.rotation + ua.coll.rpm / 60f * 360f * Time.fixedDeltaTime;
 	            ua.rotation = Mathf.Repeat(ua.rotation, 360f);
-	            ua.graphic.localRotation = Quaternion.Euler(ua.rotation, ua.maxSteerAngle * steer, 0f) * (Quaternion)ua.originalRotation;
+	            ua.graphic.localRotation = Quaternion.Euler(ua.rotation, ua.maxSteerAngle * steer, 0f) * ua.originalRotation;
 
 	            //Create wheelhit for later use
 	            WheelHit wheelHit = new WheelHit();
 
 	            if (Turbo != 0)
 	            {
-	                cogY = bounciness * -1 / 2f + DriftMultiplier - (this.rigidbody.velocity.magnitude / 100f) - (this.rigidbody.angularVelocity.magnitude / 20f);
+	                cogY = -bounciness / 2f + DriftMultiplier - (this.rigidbody.velocity.magnitude / 100f) - (this.rigidbody.angularVelocity.magnitude / 20f);
 	                float wheelSideFriction = sideFriction - (this.rigidbody.velocity.magnitude / 300f) - (Mathf.Abs(ua.coll.rpm * DriftMultiplier / 15000f) * Mathf.Abs(ua.powered + transmision));
 	                wheelSideFriction = Mathf.Clamp(wheelSideFriction, 0.005f, 0.05f);
 	                WheelFrictionCurve sideCurve = ua.coll.sidewaysFriction;
@@ -234,7 +234,7 @@ public class IkiCar : MonoBehaviour
 	            }
 	            else
 	            {
-	                cogY = bounciness * -1 / 10 + 0.2f - (this.rigidbody.velocity.magnitude / 200) + enginePower / 1000;
+	                cogY = -bounciness / 10 + 0.2f - (this.rigidbody.velocity.magnitude / 200) + enginePower / 1000;
 	                maxSpeed = 7500 / enginePower;
 	                shiftUpRPM = (int)(450000 / enginePower);
 	                shiftDownRPM = (int)(250000/ enginePower);
@@ -258,17 +258,15 @@ public class IkiCar : MonoBehaviour
 	                ua.coll.sidewaysFriction = sideCurve;
 	                if (ua.coll.forwardFriction.stiffness < forwFriction)
 	                {
-	                    var sun = ua.coll.forwardFriction.stiffness + Time.deltaTime / 5f;
-	                    WheelFrictionCurve sunwfc = ua.coll.forwardFriction;
-	                    sunwfc.stiffness = sun;
-	                    ua.coll.forwardFriction = sunwfc;
+	                    WheelFrictionCurve forwardCurve = ua.coll.forwardFriction;
+	                    forwardCurve.stiffness += Time.deltaTime / 5f;
+	                    ua.coll.forwardFriction = forwardCurve;
 	                }
 	                else
 	                {
-	                    float w = forwFriction;
-	                    WheelFrictionCurve ww = ua.coll.forwardFriction;
-	                    ww.stiffness= w;
-	                    ua.coll.forwardFriction = ww;
+	                    WheelFrictionCurve forwardCurve = ua.coll.forwardFriction;
+	                    forwardCurve.stiffness = forwFriction;
+	                    ua.coll.forwardFriction = forwardCurve;
 	                }
 	            }
 	            this.GetComponent<Rigidbody>().centerOfMass = new Vector3(0, cogY, cogZ);
@@ -283,10 +281,9 @@ public class IkiCar : MonoBehaviour
 
 
 	                onGround = true;
-	                float q = ua.graphic.localPosition.y - (Vector3.Dot(ua.graphic.position - wheelHit.point, ((this.transform).up)) - ua.coll.radius - 0.03f);
-	                Vector3 ww = ua.graphic.localPosition;
-	                ww.y = q;
-	                ua.graphic.localPosition = ww;
+	                Vector3 graphicPosition = ua.graphic.localPosition;
+	                graphicPosition.y -= Vector3.Dot(ua.graphic.position - wheelHit.point, this.transform.up) - ua.coll.radius - 0.03f;
+	                ua.graphic.localPosition = graphicPosition;
 
 	                if (Turbo != 0)
 	                {
@@ -344,7 +341,7 @@ public class IkiCar : MonoBehaviour
 
 
 	                if (brake > 0f)
-	                    ua.coll.brakeTorque =  500 * brake * brakeForce * Mathf.Abs(ua.powered) + 0;
+	                    ua.coll.brakeTorque =  500 * brake * brakeForce * Mathf.Abs(ua.powered);
 	                else
 	                    ua.coll.brakeTorque = 0f;
 	            }
@@ -352,10 +349,9 @@ public class IkiCar : MonoBehaviour
 	            {
 	                audioFx[0].GetComponent<AudioSource>().volume = 0;
 	                ua.lastSkidMark = -1;
-	                object sub = (((float)ua.originalPosition - suspensionHeight) - (bounciness / 5));
-	                Vector3 w = ua.graphic.localPosition;
-	                w.y= (float)sub;
-	                ua.graphic.localPosition = w;
+	                Vector3 graphicPosition = ua.graphic.localPosition;
+	                graphicPosition.y = ua.originalPosition - suspensionHeight - bounciness / 5;
+	                ua.graphic.localPosition = graphicPosition;
 	            }
 
 	            ua.coll.steerAngle = maxSteer * steer * ua.steerFactor;
