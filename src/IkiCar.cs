@@ -144,36 +144,31 @@ public class IkiCar : MonoBehaviour
 	            ua.originalPosition = ua.graphic.localPosition.y;
 	            ua.originalRotation = ua.graphic.localRotation;
 
-	            float q = springs;
-	            JointSpring qq = ua.coll.suspensionSpring;
-	            qq.spring= q;
-	            ua.coll.suspensionSpring = qq;
+	            JointSpring spring = ua.coll.suspensionSpring;
+	            spring.spring = springs;
+	            ua.coll.suspensionSpring = spring;
 
-	            float w = dampers;
-	            JointSpring ww = ua.coll.suspensionSpring;
-
-	            ww.damper = w;
-	            ua.coll.suspensionSpring = ww;
+	            JointSpring damper = ua.coll.suspensionSpring;
+	            damper.damper = dampers;
+	            ua.coll.suspensionSpring = damper;
 
 	            ua.coll.suspensionDistance = suspensionHeight;
 
-	            float e = forwFriction;
-	            WheelFrictionCurve ee = ua.coll.forwardFriction;
-	            ee.stiffness= e;
-	            ua.coll.forwardFriction = ee;
+	            WheelFrictionCurve forwardCurve = ua.coll.forwardFriction;
+	            forwardCurve.stiffness = forwFriction;
+	            ua.coll.forwardFriction = forwardCurve;
 
-	            float r = sideFriction;
-	            WheelFrictionCurve rr = ua.coll.sidewaysFriction;
-	            rr.stiffness = r;
-	            ua.coll.sidewaysFriction = rr;
+	            WheelFrictionCurve sideCurve = ua.coll.sidewaysFriction;
+	            sideCurve.stiffness = sideFriction;
+	            ua.coll.sidewaysFriction = sideCurve;
 
 	            ua.coll.mass = 4.5f;
 	        }
 
 	        wheels[0].powered = 0f;
 	        wheels[1].powered = 0f;
-	        wheels[2].powered = 1.0f * -1;
-	        wheels[3].powered = 1.0f * -1;
+	        wheels[2].powered = -1.0f;
+	        wheels[3].powered = -1.0f;
 
 	        wheels[0].driftFactor = 1.0f;
 	        wheels[1].driftFactor = 1.0f;
