@@ -357,7 +357,7 @@ public class IkiCar : MonoBehaviour
 	    public void Update()
 	    {
 	        if ( Input.GetKeyDown("i"))
-	            queryUserInput = !(queryUserInput);
+	            queryUserInput = !queryUserInput;
 	        if ( Input.GetKeyDown("r"))
 	            currentWaypoint = 0;
 	        pich = 0.4f + 0.0001f*engineRPM;
@@ -411,12 +411,12 @@ public class IkiCar : MonoBehaviour
 	        {
 
 	            //Simulate engineRPM based in wheelRPM and selected gear
-	            engineRPM = (int)(Mathf.Abs(wheelRPM) * gearRatios[(int)gear] * Time.deltaTime * 100);
+	            engineRPM = (int)(Mathf.Abs(wheelRPM) * gearRatios[gear] * Time.deltaTime * 100);
 
 	            //Shift up?
 	            if ((engineRPM > shiftUpRPM  && gear < (gearRatios.Length) - 1))
 	            {
-	                if ((currentSpeed > (maxSpeed) / gearRatios[(int)gear]) && Turbo == 0 && motorCar > 0f)
+	                if ((currentSpeed > (maxSpeed) / gearRatios[gear]) && Turbo == 0 && motorCar > 0f)
 	                {
 	                    shouldShift = true;
 	                    if (gearEngaged && shouldShift)
@@ -439,9 +439,9 @@ public class IkiCar : MonoBehaviour
 	        }
 	        //RPM limitator
 	        if ((engineRPM) > maxRPM)
-	            engineRPM = (int)maxRPM;
+	            engineRPM = maxRPM;
 	        if ((engineRPM) < minRPM)
-	            engineRPM = (int)minRPM;
+	            engineRPM = minRPM;
 	    }
 
 	    public void GetWaypoints()
