@@ -22,11 +22,11 @@ public class SimpleFollow : MonoBehaviour
 		{	
 			// Sliders stack 15 pixels apart at the bottom right; X and Z span -100 to 100, Y -1 to
 			// 50.
-			offsetX = GUI.HorizontalSlider( new Rect(Screen.width - 140,Screen.height - 60,128,15), offsetX, 100 * -1, 100);
+			offsetX = GUI.HorizontalSlider( new Rect(Screen.width - 140,Screen.height - 60,128,15), offsetX, -100, 100);
 			GUI.Label( new Rect(Screen.width - 250,Screen.height - 65,145,30),"X: "+ offsetX);
-			offsety = GUI.HorizontalSlider( new Rect(Screen.width - 140,Screen.height - 45,128,15), offsety, 1 * -1, 50);
+			offsety = GUI.HorizontalSlider( new Rect(Screen.width - 140,Screen.height - 45,128,15), offsety, -1, 50);
 			GUI.Label( new Rect(Screen.width - 250,Screen.height - 50,145,30),"Y: "+ offsety);
-			offsetz = GUI.HorizontalSlider( new Rect(Screen.width - 140,Screen.height - 30,128,15), offsetz, 100 * -1, 100);
+			offsetz = GUI.HorizontalSlider( new Rect(Screen.width - 140,Screen.height - 30,128,15), offsetz, -100, 100);
 			GUI.Label( new Rect(Screen.width - 250,Screen.height - 35,145,30),"Z: "+ offsetz);
 		}
 }
